@@ -113,6 +113,14 @@ namespace CoteriesAccess.Handlers
             slider.onValueChanged.AddListener(v => AnnounceIfFocused(slider.gameObject, ReadSlider(slider)));
         }
 
+        // The menu's instance field of that name, public or not, or null when there is none.
+        private static T GetField<T>(SettingsMenu menu, string field) where T : class
+        {
+            FieldInfo info = typeof(SettingsMenu).GetField(field,
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return info?.GetValue(menu) as T;
+        }
+
         private static string ReadValue(ControlInfo info)
         {
             switch (info.Type)
