@@ -4,6 +4,8 @@ using HarmonyLib;
 using MelonLoader;
 using UnityEngine;
 
+[assembly: MelonInfo(typeof(CoteriesAccess.Main), "CoteriesAccess", "1.0.0", "CoteriesAccess")]
+
 namespace CoteriesAccess
 {
     public class Main : MelonMod
