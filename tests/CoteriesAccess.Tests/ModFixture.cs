@@ -8,6 +8,7 @@ using HarmonyLib;
 using MelonLoader;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 // The mod keeps static state, so its tests run one at a time.
@@ -81,6 +82,23 @@ namespace CoteriesAccess.Tests
             var go = new GameObject(name);
             go.transform.parent = parent;
             return go.AddComponent<T>();
+        }
+
+        protected static Text Label(Component parent, string text, string name = "Label")
+        {
+            var label = Add<Text>(name, parent.transform);
+            label.text = text;
+            return label;
+        }
+
+        /// <summary>An entry in the game's translation tables, as if the game had loaded it.</summary>
+        protected static void Translate(TranslationManager.TranslationTypes table, int id, string text)
+        {
+            if (TranslationManager.Instance == null) TranslationManager.Instance = Add<TranslationManager>("Translation");
+            var tables = Traverse.Create(TranslationManager.Instance).Field("entries")
+                .GetValue<Dictionary<TranslationManager.TranslationTypes, Dictionary<int, string>>>();
+            if (!tables.ContainsKey(table)) tables[table] = new Dictionary<int, string>();
+            tables[table][id] = text;
         }
 
         protected static T Set<T>(T target, string field, object value)

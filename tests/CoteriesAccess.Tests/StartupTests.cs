@@ -82,7 +82,7 @@ namespace CoteriesAccess.Tests
         public void AFrameThatHandlesAHotkeyRunsNoHandler()
         {
             var button = Add<Button>("Options");
-            Add<Text>("Label", button.transform).text = "Options";
+            Label(button, "Options");
             Select(button);
 
             Frame(KeyCode.F1);
