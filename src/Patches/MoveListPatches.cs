@@ -14,9 +14,11 @@ namespace CoteriesAccess.Patches
             // not only below the controller.
             GameObject panel = __instance.transform.root.gameObject;
 
-            // A header or title text first, then the first translated static text.
-            string spoken = UIHeadingReader.FindHeading(panel)
-                         ?? UIHeadingReader.FindFirstTranslatedStatic(panel);
+            // A header or title text first, then the first translated static text. FindHeading can
+            // return an empty string, so the fallback is taken on empty as well as null.
+            string spoken = UIHeadingReader.FindHeading(panel);
+            if (string.IsNullOrEmpty(spoken))
+                spoken = UIHeadingReader.FindFirstTranslatedStatic(panel);
 
             if (string.IsNullOrEmpty(spoken))
             {

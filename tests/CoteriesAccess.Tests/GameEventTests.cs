@@ -228,16 +228,21 @@ namespace CoteriesAccess.Tests
             var selection = Add<CharacterSelectionController>("Selection", screen);
             Label(screen, "Choose your clan", "Title");
             selection.ActorName = "Lucia";
+            var blankScreen = Add<RectTransform>("BlankScreen");
+            var blankSelection = Add<CharacterSelectionController>("Selection", blankScreen);
+            Label(blankScreen, " ", "Title");
+            Label(blankScreen, "Pick a clan").gameObject.AddComponent<TranslateObject>();
 
             panel.Show();
             slots.Show();
             selection.Start();
             selection.ShowCharacterNamePanel();
+            blankSelection.Start();
 
             Assert.Equal(new[]
             {
                 "Main menu", "Overwrite the save?", "Choose your clan",
-                "Choose your clan Press Accept for the default name, Lucia, or type your own."
+                "Choose your clan Press Accept for the default name, Lucia, or type your own.", "Pick a clan"
             }, Said());
         }
 
