@@ -23,9 +23,9 @@ namespace CoteriesAccess.Patches
             if (subtitle != null && subtitle.formattedText != null)
                 question = UIHeadingReader.Clean(subtitle.formattedText.text);
 
-            string count_message = Loc.Get("choices_available", count);
+            string countMessage = Loc.Get("choices_available", count);
             ScreenReader.Say(
-                HasLetter(question) ? Loc.Get("responding_to", question.Trim()) + " " + count_message : count_message,
+                HasLetter(question) ? Loc.Get("responding_to", question.Trim()) + " " + countMessage : countMessage,
                 true);
             // Lets the focused choice queue after the count instead of cutting it off.
             ScreenReader.QueueNextAnnouncement = true;
